@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -49,6 +50,23 @@ namespace BookingPlatformService.Tests
         public async Task PostAnswersReceived()
         {
             var response = await Client.PostAsync(Prefix, new StringContent("a=1"));
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal("接收数据完成", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task GetOfReadCardAnswersCardOnReader()
+        {
+            File.WriteAllText("card.txt", "12345678\n");
+            Assert.Equal("{\"cardno\":\"12345678\",\"status\":1}", await Client.GetStringAsync(Prefix + "?type=readCard"));
+            File.Delete("card.txt");
+            Assert.Equal("{\"cardno\":null,\"status\":0}", await Client.GetStringAsync(Prefix + "?type=readCard"));
+        }
+
+        [Fact]
+        public async Task PostOfReadCardAnswersReceived()
+        {
+            var response = await Client.PostAsync(Prefix, new StringContent("type=readCard"));
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.Equal("接收数据完成", await response.Content.ReadAsStringAsync());
         }
