@@ -86,7 +86,7 @@ namespace MhCommon
             response.StatusCode = 200;
             // q is set here, because an exception in the read would have returned earlier.
             LogHelper.Info(string.Format("接收数据完成:{0},时间：{1}", q.Trim(), DateTime.Now.ToString()));//测试用
-            return "接收数据完成";
+            return string.IsNullOrEmpty(msg) ? "接收数据完成" : msg;
         }
         /// <summary>
         /// get请求

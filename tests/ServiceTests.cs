@@ -64,11 +64,13 @@ namespace BookingPlatformService.Tests
         }
 
         [Fact]
-        public async Task PostOfReadCardAnswersReceived()
+        public async Task PostOfReadCardAnswersCardOnReader()
         {
+            File.WriteAllText("card.txt", "12345678\n");
             var response = await Client.PostAsync(Prefix, new StringContent("type=readCard"));
+            File.Delete("card.txt");
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-            Assert.Equal("接收数据完成", await response.Content.ReadAsStringAsync());
+            Assert.Equal("{\"cardno\":\"12345678\",\"status\":1}", await response.Content.ReadAsStringAsync());
         }
     }
 }
