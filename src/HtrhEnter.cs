@@ -68,7 +68,7 @@ namespace MhCommon
                     {
                         // On a failed reader call, the exception text goes out in the cardno field
                         // with status 0, keeping the same JSON shape.
-                        msg = JsonConvert.SerializeObject(new { cardno = ex.ToString(), status = 0 }); ;
+                        msg = JsonConvert.SerializeObject(new { cardno = ex.ToString(), status = 0 });
                     }
                 }
             }
@@ -118,7 +118,7 @@ namespace MhCommon
                     }
                     catch (Exception ex)
                     {
-                        msg = JsonConvert.SerializeObject(new { cardno = ex.ToString(), status = 0 }); ;
+                        msg = JsonConvert.SerializeObject(new { cardno = ex.ToString(), status = 0 });
                     }
                 }
             }
