@@ -57,8 +57,7 @@ namespace MhCommon
                 {
                     try
                     {
-                        var ptr = new IntPtr();
-                        var nRes = gf_ReadCardNo(out ptr);
+                        var nRes = gf_ReadCardNo(out var ptr);
                         // Reads up to the first null byte. A zero pointer gives null, so cardno
                         // serializes as null.
                         var cardno = Marshal.PtrToStringAnsi(ptr);
@@ -111,8 +110,7 @@ namespace MhCommon
                 {
                     try
                     {
-                        var ptr = new IntPtr();
-                        var nRes = gf_ReadCardNo(out ptr);
+                        var nRes = gf_ReadCardNo(out var ptr);
                         var cardno = Marshal.PtrToStringAnsi(ptr);
                         msg = JsonConvert.SerializeObject(new { cardno, status = nRes });
                     }
