@@ -103,7 +103,7 @@ namespace MhCommon
                 {
                     // Re-reads the value's bytes, taken in the request's content encoding, as
                     // UTF-8. Null or empty values skip this step.
-                    type = System.Text.Encoding.GetEncoding("utf-8").GetString(request.ContentEncoding.GetBytes(type));
+                    type = Encoding.UTF8.GetString(request.ContentEncoding.GetBytes(type));
                 }
                 // An exact, case-sensitive match. Any other value leaves msg empty.
                 if (type == "readCard")
